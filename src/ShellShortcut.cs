@@ -37,7 +37,7 @@ namespace SyveTia.Common.Windows.File
 			{
 				linkFlags |= HasWorkingDir;
 			}
-			byte[] localBasePath = System.Text.Encoding.Default.GetBytes((Path ?? string.Empty) + "\0");
+			byte[] localBasePath = System.Text.Encoding.Default.GetBytes(Path + "\0");
 			int localBasePathOffset = LinkInfoHeaderSize + VolumeIDSize;
 			int commonPathSuffixOffset = localBasePathOffset + localBasePath.Length;
 
