@@ -478,14 +478,15 @@ namespace SyveTia.InstallerHelper.Pro
 				string applicationsDirectoryName = System.IO.Path.GetFileName(applicationsDirectoryPath);
 				userProfileDirectoryPath = System.IO.Path.Combine(System.IO.Path.Combine(System.IO.Path.Combine(System.IO.Path.Combine(allUsersProfileDirectoryPath, userProfileDirectoryName), applicationsDirectoryName), "SyveTia"), GlobalApplicationDirectoryName);
 				string menuItemPath = System.IO.Path.Combine(userProfileDirectoryPath, GlobalApplicationShortcutName);
+				string releaseNotesLinkPath = System.IO.Path.Combine(userProfileDirectoryPath, "Release Notes.lnk");
 				
 				if (System.IO.File.Exists(menuItemPath))
 				{
 					System.IO.File.Delete(menuItemPath);
 				}
-				// The application's Start menu folder is deleted only when no .lnk files remain in
-				// it, so another link such as "Release Notes.lnk" keeps it.
-				if (System.IO.Directory.Exists(userProfileDirectoryPath) && System.IO.Directory.GetFiles(userProfileDirectoryPath, "*.lnk").Length == 0)
+				// The application's Start menu folder, with its "Release Notes.lnk", is deleted only
+				// when no other .lnk file remains in it, so the other bitness's link keeps both.
+				if (System.IO.Directory.Exists(userProfileDirectoryPath) && System.IO.Directory.GetFiles(userProfileDirectoryPath, "*.lnk").Length == (System.IO.File.Exists(releaseNotesLinkPath) ? 1 : 0))
 				{
 					System.IO.Directory.Delete(userProfileDirectoryPath, true);
 				}

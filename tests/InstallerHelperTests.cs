@@ -75,6 +75,8 @@ namespace SyveTia.InstallerHelper.Pro.Tests
 			System.IO.File.WriteAllText(System.IO.Path.Combine(binDirectory, "a.manifest"), "");
 			System.IO.Directory.CreateDirectory(System.IO.Path.Combine(binDirectory, "lib"));
 			System.IO.File.WriteAllText(System.IO.Path.Combine(binDirectory, "lib", "b.manifest"), "");
+			System.IO.Directory.CreateDirectory(System.IO.Path.Combine(binDirectory, "Release Notes"));
+			System.IO.File.WriteAllText(System.IO.Path.Combine(binDirectory, "Release Notes", "readme.txt"), "notes");
 			Run("/action=install", "/installPath=" + installPath, "/quickLaunchCheck=1", "/desktopCheck=1");
 
 			Run("/action=uninstall", "/installPath=" + installPath, "/quickLaunchCheck=1", "/desktopCheck=1");
