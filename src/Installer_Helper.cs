@@ -174,8 +174,7 @@ namespace SyveTia.InstallerHelper.Pro
 						// matching line is changed. Every "True" on that line becomes "False".
 						if (readText[i].Contains(name))
 						{
-							string fixedPrefText = readText[i].Replace("True", "False");
-							readText[i] = fixedPrefText;
+							readText[i] = readText[i].Replace("True", "False");
 							break;
 						}
 					}
@@ -420,13 +419,11 @@ namespace SyveTia.InstallerHelper.Pro
 			{
 				if (desktopCheck && System.IO.File.Exists(executablePath))
 				{
-					string shortcutPath = string.Empty;
-
 					string allUsersProfileDirectoryPath = System.Environment.ExpandEnvironmentVariables("%ALLUSERSPROFILE%");
 					string userProfileDirectoryName = System.IO.Path.GetFileName(System.Environment.GetFolderPath(System.Environment.SpecialFolder.Desktop));
 					// The desktop path is the all-users profile plus the last folder name of the
 					// current user's Desktop, built the same way as the Start menu path.
-					shortcutPath = System.IO.Path.Combine(System.IO.Path.Combine(allUsersProfileDirectoryPath, userProfileDirectoryName), GlobalApplicationShortcutName);
+					string shortcutPath = System.IO.Path.Combine(System.IO.Path.Combine(allUsersProfileDirectoryPath, userProfileDirectoryName), GlobalApplicationShortcutName);
 					if (System.IO.File.Exists(shortcutPath))
 					{
 						System.IO.File.Delete(shortcutPath);
@@ -540,11 +537,9 @@ namespace SyveTia.InstallerHelper.Pro
 			{
 				try
 				{
-					string shortcutPath = string.Empty;
-
 					string allUsersProfileDirectoryPath = System.Environment.ExpandEnvironmentVariables("%ALLUSERSPROFILE%");
 					string userProfileDirectoryName = System.IO.Path.GetFileName(System.Environment.GetFolderPath(System.Environment.SpecialFolder.Desktop));
-					shortcutPath = System.IO.Path.Combine(System.IO.Path.Combine(allUsersProfileDirectoryPath, userProfileDirectoryName), GlobalApplicationShortcutName);				
+					string shortcutPath = System.IO.Path.Combine(System.IO.Path.Combine(allUsersProfileDirectoryPath, userProfileDirectoryName), GlobalApplicationShortcutName);				
 					if (System.IO.File.Exists(shortcutPath))
 					{
 						System.IO.File.Delete(shortcutPath);
