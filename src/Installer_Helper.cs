@@ -332,22 +332,22 @@ namespace SyveTia.InstallerHelper.Pro
 				{
 					string applicationsDirectoryPath = System.Environment.GetFolderPath(System.Environment.SpecialFolder.Programs);
 					string allUsersProfileDirectoryPath = System.Environment.ExpandEnvironmentVariables("%ALLUSERSPROFILE%");
-					string userProfileDirectoryPath = System.Environment.GetFolderPath(System.Environment.SpecialFolder.StartMenu);
-					string userProfileDirectoryName = System.IO.Path.GetFileName(userProfileDirectoryPath);
+					string startMenuDirectoryPath = System.Environment.GetFolderPath(System.Environment.SpecialFolder.StartMenu);
+					string startMenuDirectoryName = System.IO.Path.GetFileName(startMenuDirectoryPath);
 					string applicationsDirectoryName = System.IO.Path.GetFileName(applicationsDirectoryPath);
 					// This builds the all-users Start menu path from %ALLUSERSPROFILE% plus the
 					// last folder names of the current user's Start Menu and Programs folders. For
 					// example, "Start Menu" and "Programs" give "%ALLUSERSPROFILE%\Start
 					// Menu\Programs\SyveTia\ePublisher Designer". RemoveStartMenuShortcut
 					// rebuilds the same path and must stay in step with it.
-					userProfileDirectoryPath = System.IO.Path.Combine(System.IO.Path.Combine(System.IO.Path.Combine(System.IO.Path.Combine(allUsersProfileDirectoryPath, userProfileDirectoryName), applicationsDirectoryName), "SyveTia"), GlobalApplicationDirectoryName);
-					if (!System.IO.Directory.Exists(userProfileDirectoryPath))
+					startMenuDirectoryPath = System.IO.Path.Combine(System.IO.Path.Combine(System.IO.Path.Combine(System.IO.Path.Combine(allUsersProfileDirectoryPath, startMenuDirectoryName), applicationsDirectoryName), "SyveTia"), GlobalApplicationDirectoryName);
+					if (!System.IO.Directory.Exists(startMenuDirectoryPath))
 					{
-						System.IO.Directory.CreateDirectory(userProfileDirectoryPath);
+						System.IO.Directory.CreateDirectory(startMenuDirectoryPath);
 					}
 
-					string menuItemPath = System.IO.Path.Combine(userProfileDirectoryPath, GlobalApplicationShortcutName);
-					string releaseNotesLinkPath = System.IO.Path.Combine(userProfileDirectoryPath, "Release Notes.lnk");
+					string menuItemPath = System.IO.Path.Combine(startMenuDirectoryPath, GlobalApplicationShortcutName);
+					string releaseNotesLinkPath = System.IO.Path.Combine(startMenuDirectoryPath, "Release Notes.lnk");
 					// Existing shortcuts are deleted before saving so that a reinstall replaces
 					// any link that points at an old target.
 					if (System.IO.File.Exists(menuItemPath))
@@ -420,10 +420,10 @@ namespace SyveTia.InstallerHelper.Pro
 				if (desktopCheck && System.IO.File.Exists(executablePath))
 				{
 					string allUsersProfileDirectoryPath = System.Environment.ExpandEnvironmentVariables("%ALLUSERSPROFILE%");
-					string userProfileDirectoryName = System.IO.Path.GetFileName(System.Environment.GetFolderPath(System.Environment.SpecialFolder.Desktop));
+					string desktopDirectoryName = System.IO.Path.GetFileName(System.Environment.GetFolderPath(System.Environment.SpecialFolder.Desktop));
 					// The desktop path is the all-users profile plus the last folder name of the
 					// current user's Desktop, built the same way as the Start menu path.
-					string shortcutPath = System.IO.Path.Combine(System.IO.Path.Combine(allUsersProfileDirectoryPath, userProfileDirectoryName), GlobalApplicationShortcutName);
+					string shortcutPath = System.IO.Path.Combine(System.IO.Path.Combine(allUsersProfileDirectoryPath, desktopDirectoryName), GlobalApplicationShortcutName);
 					if (System.IO.File.Exists(shortcutPath))
 					{
 						System.IO.File.Delete(shortcutPath);
@@ -470,12 +470,12 @@ namespace SyveTia.InstallerHelper.Pro
 			{
 				string applicationsDirectoryPath = System.Environment.GetFolderPath(System.Environment.SpecialFolder.Programs);
 				string allUsersProfileDirectoryPath = System.Environment.ExpandEnvironmentVariables("%ALLUSERSPROFILE%");
-				string userProfileDirectoryPath = System.Environment.GetFolderPath(System.Environment.SpecialFolder.StartMenu);
-				string userProfileDirectoryName = System.IO.Path.GetFileName(userProfileDirectoryPath);
+				string startMenuDirectoryPath = System.Environment.GetFolderPath(System.Environment.SpecialFolder.StartMenu);
+				string startMenuDirectoryName = System.IO.Path.GetFileName(startMenuDirectoryPath);
 				string applicationsDirectoryName = System.IO.Path.GetFileName(applicationsDirectoryPath);
-				userProfileDirectoryPath = System.IO.Path.Combine(System.IO.Path.Combine(System.IO.Path.Combine(System.IO.Path.Combine(allUsersProfileDirectoryPath, userProfileDirectoryName), applicationsDirectoryName), "SyveTia"), GlobalApplicationDirectoryName);
-				string menuItemPath = System.IO.Path.Combine(userProfileDirectoryPath, GlobalApplicationShortcutName);
-				string releaseNotesLinkPath = System.IO.Path.Combine(userProfileDirectoryPath, "Release Notes.lnk");
+				startMenuDirectoryPath = System.IO.Path.Combine(System.IO.Path.Combine(System.IO.Path.Combine(System.IO.Path.Combine(allUsersProfileDirectoryPath, startMenuDirectoryName), applicationsDirectoryName), "SyveTia"), GlobalApplicationDirectoryName);
+				string menuItemPath = System.IO.Path.Combine(startMenuDirectoryPath, GlobalApplicationShortcutName);
+				string releaseNotesLinkPath = System.IO.Path.Combine(startMenuDirectoryPath, "Release Notes.lnk");
 				
 				if (System.IO.File.Exists(menuItemPath))
 				{
@@ -483,19 +483,19 @@ namespace SyveTia.InstallerHelper.Pro
 				}
 				// The application's Start menu folder, with its "Release Notes.lnk", is deleted only
 				// when no other .lnk file remains in it, so the other bitness's link keeps both.
-				if (System.IO.Directory.Exists(userProfileDirectoryPath) && System.IO.Directory.GetFiles(userProfileDirectoryPath, "*.lnk").Length == (System.IO.File.Exists(releaseNotesLinkPath) ? 1 : 0))
+				if (System.IO.Directory.Exists(startMenuDirectoryPath) && System.IO.Directory.GetFiles(startMenuDirectoryPath, "*.lnk").Length == (System.IO.File.Exists(releaseNotesLinkPath) ? 1 : 0))
 				{
-					System.IO.Directory.Delete(userProfileDirectoryPath, true);
+					System.IO.Directory.Delete(startMenuDirectoryPath, true);
 				}
 
 				// The "SyveTia" parent folder is deleted, along with any files in it, once it has
 				// no subfolders left. If the parent does not exist, GetDirectories throws and the
 				// catch ends the method.
-				string[] parentDirectory = System.IO.Directory.GetDirectories(System.IO.Path.Combine(userProfileDirectoryPath, ".." ));
+				string[] parentSubdirectories = System.IO.Directory.GetDirectories(System.IO.Path.Combine(startMenuDirectoryPath, ".." ));
 
-				if (parentDirectory.Length == 0)
+				if (parentSubdirectories.Length == 0)
 				{
-					System.IO.Directory.Delete(System.IO.Path.Combine(userProfileDirectoryPath, ".."), true);		
+					System.IO.Directory.Delete(System.IO.Path.Combine(startMenuDirectoryPath, ".."), true);		
 				}
 
 			}
@@ -538,8 +538,8 @@ namespace SyveTia.InstallerHelper.Pro
 				try
 				{
 					string allUsersProfileDirectoryPath = System.Environment.ExpandEnvironmentVariables("%ALLUSERSPROFILE%");
-					string userProfileDirectoryName = System.IO.Path.GetFileName(System.Environment.GetFolderPath(System.Environment.SpecialFolder.Desktop));
-					string shortcutPath = System.IO.Path.Combine(System.IO.Path.Combine(allUsersProfileDirectoryPath, userProfileDirectoryName), GlobalApplicationShortcutName);				
+					string desktopDirectoryName = System.IO.Path.GetFileName(System.Environment.GetFolderPath(System.Environment.SpecialFolder.Desktop));
+					string shortcutPath = System.IO.Path.Combine(System.IO.Path.Combine(allUsersProfileDirectoryPath, desktopDirectoryName), GlobalApplicationShortcutName);				
 					if (System.IO.File.Exists(shortcutPath))
 					{
 						System.IO.File.Delete(shortcutPath);
